@@ -67,6 +67,8 @@ namespace webloader
 		/// <param name="e"></param>
 		private void Form1_Load(object sender, EventArgs e)
 		{
+			// Mono raises Load again whenever ShowInTaskbar changes, so the handler runs only once.
+			this.Load -= Form1_Load;
 			this.Opacity = 0;
 			this.ShowInTaskbar = false;
 			//自参数为-h-l时启动修正
