@@ -409,9 +409,7 @@ namespace webloader
 			p.EnableRaisingEvents = false;
 			if (find)
 			{
-				// Elapsed.Seconds is only the seconds part of the time span, so a wait of 70
-				// seconds is shown as 10.
-				showMessage_th(string.Format("程序已开始运行，耗时{0}秒", sw.Elapsed.Seconds));
+				showMessage_th(string.Format("程序已开始运行，耗时{0}秒", (int)sw.Elapsed.TotalSeconds));
 				//快捷方式执行，启动隐藏
 				if (args[0] == "-l")
 				{
@@ -446,7 +444,7 @@ namespace webloader
 			{
 				if (pythonRuning)
 				{
-					showMessage_th(string.Format("监听程序{0}秒后超时", sw.Elapsed.Seconds));
+					showMessage_th(string.Format("监听程序{0}秒后超时", (int)sw.Elapsed.TotalSeconds));
 				}
 				else
 				{
