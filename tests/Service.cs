@@ -9,12 +9,12 @@ using System.Windows.Forms;
 using webloader;
 
 /// <summary>
-/// A service folder of the test's own: config.ini on a free port, with the stubs' manage.py and python.
+/// A service folder of the test's own, named inventory: config.ini on a free port, with the stubs' manage.py and python.
 /// </summary>
 class Service : IDisposable
 {
 	public static readonly string Stubs = FindStubs(AppDomain.CurrentDomain.BaseDirectory);
-	public readonly string Folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+	public readonly string Folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "inventory");
 	public readonly int Port = FreePort();
 
 	public Service(string python = null)
@@ -41,7 +41,17 @@ class Service : IDisposable
 		return Process.Start(start);
 	}
 
-	/// <summary>Opens a launcher window in this process with the folder as the current one.</summary>
+	/// <summary>Runs the launcher with the argument as a child process and gives its exit code, -1 when it runs on.</summary>
+	public int Run(string arg)
+	{
+		Process launcher = Launch(arg);
+		return launcher.WaitForExit(30000) ? launcher.ExitCode : -1;
+	}
+
+	/// <summary>
+	/// Opens a launcher window in this process with the folder as the current one. It stays open until the
+	/// test process ends: Mono disposes a new window when one closed on the same thread still has messages queued.
+	/// </summary>
 	public Form1 Open()
 	{
 		Directory.SetCurrentDirectory(Folder);
@@ -72,7 +82,7 @@ class Service : IDisposable
 			owner.WaitForExit();
 		}
 		Directory.SetCurrentDirectory(Path.GetTempPath());
-		Directory.Delete(Folder, true);
+		Directory.Delete(Path.GetDirectoryName(Folder), true);
 	}
 
 	static int FreePort()

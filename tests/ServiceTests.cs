@@ -1,4 +1,7 @@
 using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using webloader;
 using Xunit;
 
@@ -16,8 +19,6 @@ public class ServiceTests
 			Form1 second = service.Open();
 			Assert.Contains(service.Port + "正在监听", second.Controls["richTextBox1"].Text);
 			Assert.True(second.Controls["button1"].Visible && second.Controls["button4"].Visible);
-			second.Dispose();
-			form.Dispose();
 		}
 	}
 
@@ -26,40 +27,37 @@ public class ServiceTests
 	{
 		using (Service service = new Service())
 		{
-			Process launcher = service.Launch("-h");
-			Assert.True(launcher.WaitForExit(30000));
-			Assert.Equal(0, launcher.ExitCode);
-			int pid = service.Owner().Id;
-			Assert.Equal("python", service.Owner().ProcessName);
-			launcher = service.Launch("-h");
-			Assert.True(launcher.WaitForExit(30000));
-			Assert.Equal(0, launcher.ExitCode);
-			Assert.Equal(pid, service.Owner().Id);
+			Assert.Equal(0, service.Run("-h"));
+			Process owner = service.Owner();
+			Assert.Equal("python", owner.ProcessName);
+			Assert.Equal(0, service.Run("-h"));
+			Assert.Equal(owner.Id, service.Owner().Id);
 		}
 	}
 
 	[Fact]
-	public void HiddenStartExitsOneOnAMissingPythonAPortHeldByAnotherProgramOrNoPort()
+	public void HiddenStartExitsOneOnAMissingPythonAPortHeldByAnotherProgramOrABadConfig()
 	{
 		using (Service service = new Service("/nonexistent/python.exe"))
 		{
-			Process launcher = service.Launch("-h");
-			Assert.True(launcher.WaitForExit(30000));
-			Assert.Equal(1, launcher.ExitCode);
+			Assert.Equal(1, service.Run("-h"));
 			Assert.Null(service.Owner());
 		}
 		using (Service service = new Service())
 		{
-			System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, service.Port);
+			TcpListener listener = new TcpListener(IPAddress.Loopback, service.Port);
 			listener.Start();
-			Process launcher = service.Launch("-h");
-			Assert.True(launcher.WaitForExit(30000));
+			int exitCode = service.Run("-h");
 			listener.Stop();
-			Assert.Equal(1, launcher.ExitCode);
-			System.IO.File.WriteAllText(System.IO.Path.Combine(service.Folder, "config.ini"), "[Setting]\nname=测试\n");
-			launcher = service.Launch("-h");
-			Assert.True(launcher.WaitForExit(30000));
-			Assert.Equal(1, launcher.ExitCode);
+			Assert.Equal(1, exitCode);
+			File.WriteAllText(Path.Combine(service.Folder, "config.ini"), "[Setting]\nname=测试\n");
+			Assert.Equal(1, service.Run("-h"));
+			// without config.ini the inventory folder takes port 83, here held by this process
+			File.Delete(Path.Combine(service.Folder, "config.ini"));
+			listener = new TcpListener(IPAddress.Loopback, 83);
+			listener.Start();
+			Assert.Equal(1, service.Run("-h"));
+			listener.Stop();
 		}
 	}
 }
