@@ -26,14 +26,15 @@ namespace webloader
 			foreach (string line in File.ReadAllLines(path, Encoding.Default))
 			{
 				string text = line.Trim();
+				int equals = text.IndexOf('=');
 				if (text.StartsWith("[") && text.EndsWith("]"))
 				{
 					current = text.Substring(1, text.Length - 2).Trim();
 				}
-				else if (string.Equals(current, section, StringComparison.OrdinalIgnoreCase) && text.IndexOf('=') > 0
-					&& string.Equals(text.Substring(0, text.IndexOf('=')).Trim(), key, StringComparison.OrdinalIgnoreCase))
+				else if (equals > 0 && string.Equals(current, section, StringComparison.OrdinalIgnoreCase)
+					&& string.Equals(text.Substring(0, equals).Trim(), key, StringComparison.OrdinalIgnoreCase))
 				{
-					return text.Substring(text.IndexOf('=') + 1).Trim();
+					return text.Substring(equals + 1).Trim();
 				}
 			}
 			return "";
