@@ -161,6 +161,7 @@ namespace webloader
 							else
 							{
 								showMessageExit(string.Format("端口冲突，{0}端口正在被{1}(PID:{2})使用，程序无法启动", port, p.ProcessName, p.Id));
+								return;
 							}
 						}
 						else if (item.LocalEndPoint.ToString().Split(':')[1] == "3308")
@@ -287,7 +288,7 @@ namespace webloader
 		private void p_Exited(object sender, EventArgs e)
 		{
 			pythonRuning = false;
-			showMessageExit("服务启动过程中异常终止，请联系技术支持");
+			showMessageExit_th("服务启动过程中异常终止，请联系技术支持");
 		}
 		/// <summary>
 		/// >>启动Python和监听本地端口
@@ -346,6 +347,7 @@ namespace webloader
 			else
 			{
 				showMessageExit_th(string.Format("mysql服务未启动", pythonPath));
+				return;
 			}
 			Process p = new Process();
 			// Python is started through cmd.exe so the command line written to its input can use

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using webloader;
@@ -9,28 +8,14 @@ using Xunit;
 
 public class ButtonTests
 {
-	/// <summary>Clicks the button and closes the message box it shows (a modal form under Mono), giving its text.</summary>
+	/// <summary>Clicks the button and closes the message box it shows, giving its text.</summary>
 	static string Click(Form1 form, string button)
 	{
 		string text = null;
-		Timer timer = new Timer();
-		timer.Interval = 100;
-		timer.Tick += (sender, e) =>
+		using (Service.CloseMessageBox(shown => text = shown))
 		{
-			foreach (Form box in Application.OpenForms)
-			{
-				if (box.GetType().Name == "MessageBoxForm")
-				{
-					text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
-					timer.Stop();
-					box.Close();
-					return;
-				}
-			}
-		};
-		timer.Start();
-		((Button)form.Controls[button]).PerformClick();
-		timer.Dispose();
+			((Button)form.Controls[button]).PerformClick();
+		}
 		return text;
 	}
 

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using webloader;
@@ -72,6 +73,30 @@ class Service : IDisposable
 			}
 		}
 		return false;
+	}
+
+	/// <summary>
+	/// Closes the first message box shown on any thread while the timer runs (a form under Mono) and hands its text on.
+	/// </summary>
+	public static System.Windows.Forms.Timer CloseMessageBox(Action<string> shown)
+	{
+		System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+		timer.Interval = 100;
+		timer.Tick += (sender, e) =>
+		{
+			foreach (Form box in Application.OpenForms)
+			{
+				if (box.GetType().Name == "MessageBoxForm")
+				{
+					timer.Stop();
+					shown((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
+					box.BeginInvoke((MethodInvoker)box.Close);
+					return;
+				}
+			}
+		};
+		timer.Start();
+		return timer;
 	}
 
 	public void Dispose()

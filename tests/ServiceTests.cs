@@ -2,6 +2,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
+using System.Windows.Forms;
 using webloader;
 using Xunit;
 
@@ -19,6 +21,41 @@ public class ServiceTests
 			Form1 second = service.Open();
 			Assert.Contains(service.Port + "正在监听", second.Controls["richTextBox1"].Text);
 			Assert.True(second.Controls["button1"].Visible && second.Controls["button4"].Visible);
+		}
+	}
+
+	[Fact]
+	public void StartStopsAtAPortHeldByAnotherProgramAndReportsAServiceThatEnds()
+	{
+		using (Service service = new Service())
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, service.Port);
+			listener.Start();
+			string message = null;
+			Form1 form;
+			using (Service.CloseMessageBox(shown => message = shown))
+			{
+				form = service.Open();
+			}
+			listener.Stop();
+			Assert.Contains("端口冲突", message);
+			Assert.DoesNotContain(service.Port + "未监听", form.Controls["richTextBox1"].Text);
+		}
+		using (Service service = new Service())
+		{
+			File.Delete(Path.Combine(service.Folder, "manage.py"));
+			Thread ui = Thread.CurrentThread;
+			bool elsewhere = false;
+			string message = null;
+			using (Service.CloseMessageBox(shown => message = shown))
+			{
+				Form1 form = service.Open();
+				// the log is a control, to be written on the window's thread alone
+				form.Controls["richTextBox1"].TextChanged += (sender, e) => elsewhere |= Thread.CurrentThread != ui;
+				Assert.True(Service.Wait(() => message != null));
+			}
+			Assert.Equal("服务启动过程中异常终止，请联系技术支持", message);
+			Assert.False(elsewhere);
 		}
 	}
 
