@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Net;
 using System.Net.NetworkInformation;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -738,12 +739,12 @@ namespace webloader
 			// First call passes a null buffer so it fails and only reports the size needed in
 			// tcpTableLength; a non-zero result is expected here, and a zero result leaves the row
 			// list empty.
-			if (IpHelper.GetExtendedTcpTable(tcpTable, ref tcpTableLength, sorted, 2, IpHelper.TcpTableType.OwnerPidAll, 0) != 0)
+			if (IpHelper.GetExtendedTcpTable(tcpTable, ref tcpTableLength, sorted, AddressFamily.InterNetwork, IpHelper.TcpTableType.OwnerPidAll, 0) != 0)
 			{
 				try
 				{
 					tcpTable = Marshal.AllocHGlobal(tcpTableLength);
-					if (IpHelper.GetExtendedTcpTable(tcpTable, ref tcpTableLength, true, 2, IpHelper.TcpTableType.OwnerPidAll, 0) == 0)
+					if (IpHelper.GetExtendedTcpTable(tcpTable, ref tcpTableLength, true, AddressFamily.InterNetwork, IpHelper.TcpTableType.OwnerPidAll, 0) == 0)
 					{
 						IpHelper.TcpTable table = (IpHelper.TcpTable)Marshal.PtrToStructure(tcpTable, typeof(IpHelper.TcpTable));
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Net;
+using System.Net.Sockets;
 using System.Runtime.InteropServices;
 
 namespace webloader
@@ -13,7 +14,7 @@ namespace webloader
 	public static class IpHelper
 	{
 		[DllImport("iphlpapi.dll", SetLastError = true)]
-		public static extern uint GetExtendedTcpTable(IntPtr tcpTable, ref int tcpTableLength, bool sort, int ipVersion, TcpTableType tcpTableType, int reserved);
+		public static extern uint GetExtendedTcpTable(IntPtr tcpTable, ref int tcpTableLength, bool sort, AddressFamily ipVersion, TcpTableType tcpTableType, int reserved);
 
 		public enum TcpTableType
 		{
